@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class NextWithTab : MonoBehaviour
+{
+    EventSystem system;
+
+    private void Start()
+    {
+        system = EventSystem.current;
+    }
+
+    void Update()
+    {
+        if (Input.GetKeyDown(KeyCode.Tab))
+        {
+            Selectable next;
+            if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
+            {
+                next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnUp();
+            }
+            else
+            {
+                next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnDown();
+            }
+
+            if (next != null)
+            {
+                InputField inputField = next.GetComponent<InputField>();
+
+                if (inputField != null)
+                {
+                    inputField.OnPointerClick(new PointerEventData(system));
+                }
+                system.SetSelectedGameObject(next.gameObject, new BaseEventData(system));
+            }
+        }
+    }
+
+}
