@@ -82,7 +82,7 @@ public class HintManager : MonoBehaviour
     }
 
     // Method to show a hint for a set duration
-    public void ShowHintForDuration(HintType hintType, float duration)
+    public void ShowHintForDuration(HintType hintType, float hideAfter)
     {
         ShowHint(hintType); // Show the hint immediately
                             // Stop any existing coroutine for this hint type
@@ -91,7 +91,7 @@ public class HintManager : MonoBehaviour
             StopCoroutine(existing);
         }
         // Start a new coroutine to hide the hint after the duration
-        Coroutine newCoroutine = StartCoroutine(HideHintAfterDelay(hintType, duration));
+        Coroutine newCoroutine = StartCoroutine(HideHintAfterDelay(hintType, hideAfter));
         activeHintCoroutines[hintType] = newCoroutine;
 
     }

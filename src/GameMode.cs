@@ -1,0 +1,7 @@
+public enum GameMode
+{
+    CurrencyMode,
+    SpeedMode,
+    BudgetMode,
+    Medium
+}
