@@ -54,7 +54,7 @@ public static class Program
             case "wait": Host.Frames((int)Math.Ceiling(Number(w[1]) * 60f - 0.001f)); break;
             case "press": Input.SetKey(Enum.Parse<KeyCode>(w[1], true), true); break;
             case "release": Input.SetKey(Enum.Parse<KeyCode>(w[1], true), false); break;
-            case "axis": Input.SetAxis(w[1], Number(w[2])); break;
+            case "axis": Input.SetAxis(string.Join(" ", w[1..^1]), Number(w[^1])); break;
             case "click": Console.WriteLine(UIHost.Click(Named(w[1]))); break;
             case "set": Console.WriteLine(UIHost.Set(Named(w[1]), string.Join(" ", w.Skip(2)))); break;
             case "send": Send(Named(w[1]), w[2], w.Skip(3).ToArray()); break;

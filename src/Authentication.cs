@@ -52,6 +52,7 @@ public class Authentication : MonoBehaviour
             Debug.Log("Initializing Unity Services...");
             await UnityServices.InitializeAsync();
             Initialized = true;
+            SetupEvents();
             Debug.Log("Unity Services Initialized.");
         }
         catch (Exception e)

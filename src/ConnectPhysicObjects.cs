@@ -152,6 +152,7 @@ public class ConnectPhysicObjects : MonoBehaviour
         else
         {
             raycastHitSomething = false;
+            OnFailedNail?.Invoke();
             HintManager.Instance.ShowHintForDuration(HintManager.HintType.CantPlaceNailHere, 2f);
         }
     }

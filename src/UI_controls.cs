@@ -21,7 +21,7 @@ public class UI_controls : MonoBehaviour
         string currentSceneName = SceneManager.GetActiveScene().name;
         
         int currentLevelIndex = LevelSorting.Instance.GetLevelIndex(currentSceneName);
-        if (currentLevelIndex <= LevelSorting.Instance.GetLevelCount() - 1)
+        if (currentLevelIndex < LevelSorting.Instance.GetLevelCount() - 1)
         {
             SceneManager.LoadScene(LevelSorting.Instance.GetLevelNameAt(currentLevelIndex + 1));
         }

@@ -63,6 +63,7 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Host.Attach(this, c);
+            Host.FillSerialized(c);
             Host.Awaken(c);
             return c;
         }

@@ -167,6 +167,25 @@ namespace UnityEngine
             go.components.Add(c);
         }
 
+        /// <summary>
+        /// Gives a new script's empty serialized fields their values, as the engine's serializer does:
+        /// strings, arrays, lists, events and [Serializable] classes.
+        /// </summary>
+        internal static void FillSerialized(Component c)
+        {
+            for (var t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
+                foreach (var f in t.GetFields(Members))
+                {
+                    var type = f.FieldType;
+                    if (f.IsInitOnly || f.GetValue(c) != null || (!f.IsPublic && !f.IsDefined(typeof(SerializeField)))) continue;
+                    if (type == typeof(string)) f.SetValue(c, "");
+                    else if (type.IsArray) f.SetValue(c, Array.CreateInstance(type.GetElementType(), 0));
+                    else if (typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(type) && !type.IsAbstract
+                        || (type.IsGenericType ? type.GetGenericTypeDefinition() == typeof(List<>) : type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type)))
+                        f.SetValue(c, Activator.CreateInstance(type, true));
+                }
+        }
+
         internal static void ReplaceTransform(GameObject go, Transform rect)
         {
             var old = go.transform;
@@ -413,7 +432,7 @@ namespace UnityEngine
         static MethodInfo Find(Type type, string name, bool withArgument)
         {
             if (methods.TryGetValue((type, name, withArgument), out var m)) return m;
-            for (var t = type; t != null && t.Assembly != engine && m == null; t = t.BaseType)
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && (t.Assembly != engine || t.IsSubclassOf(typeof(MonoBehaviour))) && m == null; t = t.BaseType)
             {
                 var candidates = t.GetMethods(Members).Where(x => x.Name == name).ToArray();
                 m = candidates.FirstOrDefault(x => x.GetParameters().Length == (withArgument ? 1 : 0))

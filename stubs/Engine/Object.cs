@@ -43,7 +43,7 @@ namespace UnityEngine
             foreach (var go in Host.SceneObjects())
                 if (includeInactive || go.activeInHierarchy)
                     foreach (var c in go.components)
-                        if (c is T t && (includeInactive || !(c is Behaviour b) || b.enabled)) found.Add(t);
+                        if (c is T t && !c.destroyed) found.Add(t);
             return found.ToArray();
         }
     }

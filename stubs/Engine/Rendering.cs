@@ -61,7 +61,7 @@ namespace UnityEngine
         public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
-        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+        public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 
         public Ray ScreenPointToRay(Vector3 pos)
         {

@@ -39,6 +39,12 @@ namespace UnityEngine.EventSystems
         }
 
         public GameObject currentSelectedGameObject => selected != null ? selected : null;
+        public GameObject firstSelectedGameObject;
+
+        void Start()
+        {
+            if (firstSelectedGameObject != null) SetSelectedGameObject(firstSelectedGameObject);
+        }
 
         /// <summary>The host has no pointer over the UI during play.</summary>
         public bool IsPointerOverGameObject() => false;
