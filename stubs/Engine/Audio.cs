@@ -17,7 +17,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f, pitch = 1f, spatialBlend, minDistance = 1f, maxDistance = 500f;
-        public bool loop, playOnAwake = true;
+        public bool loop;
         public AudioRolloffMode rolloffMode;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
         float startedAt = float.NegativeInfinity, playLength;
@@ -49,7 +49,6 @@ namespace UnityEngine
         }
 
         public void Pause() => paused = true;
-        public void UnPause() => paused = false;
         public void Stop() { startedAt = float.NegativeInfinity; paused = false; time = 0f; }
 
         internal override string Describe() => isPlaying ? $"playing {clip?.name}" : null;

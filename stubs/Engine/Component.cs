@@ -52,7 +52,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName) => Host.StartCoroutine(this, (IEnumerator)Host.Call(this, methodName));
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
         public void StopCoroutine(IEnumerator routine) => Host.StopCoroutines(this, routine);
-        public void StopAllCoroutines() => Host.StopCoroutines(this, null);
 
         public void Invoke(string methodName, float time) => Host.Invoke(this, methodName, time);
         public void CancelInvoke() => Host.CancelInvoke(this, null);

@@ -28,7 +28,6 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool pressed) => changes.Add((key, pressed));
         /// <summary>The host's side: an axis such as "Mouse X" takes a value until it is set again.</summary>
         public static void SetAxis(string name, float value) => axes[name] = value;
-        public static void SetMousePosition(Vector3 position) => pointer = position;
 
         internal static void BeginFrame()
         {
@@ -55,9 +54,7 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
 
         /// <summary>Horizontal and Vertical also follow the A/D and W/S keys and the arrows.</summary>
         public static float GetAxis(string axisName)
@@ -68,7 +65,6 @@ namespace UnityEngine
             return axisName.StartsWith("Mouse") ? value : Mathf.Clamp(value, -1f, 1f);
         }
 
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
         static float Keys(KeyCode a, KeyCode b) => held.Contains(a) || held.Contains(b) ? 1f : 0f;
 
         /// <summary>While the cursor is locked the mouse sits at the screen's centre.</summary>
@@ -92,6 +88,5 @@ namespace UnityEngine
         public EventType type;
         public KeyCode keyCode;
         public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp;
     }
 }

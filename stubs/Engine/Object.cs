@@ -25,7 +25,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !IsNull(o);
 
         public static void Destroy(Object obj, float t = 0f) => Host.Destroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => Host.KeepOnLoad(target);
 
         public static T Instantiate<T>(T original) where T : Object => Host.Clone(original, null, null, null);

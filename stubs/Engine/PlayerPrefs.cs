@@ -1,4 +1,4 @@
-// Stand-in for the engine's PlayerPrefs: ints, floats and strings kept in PlayerPrefs.json in the
+// Stand-in for the engine's PlayerPrefs: floats and strings kept in PlayerPrefs.json in the
 // working directory; Save writes the file.
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,6 @@ namespace UnityEngine
 
         class Store
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
@@ -20,17 +19,15 @@ namespace UnityEngine
         static Store store;
         static Store Data => store ??= File.Exists(FileName) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FileName)) : new Store();
 
-        public static void SetInt(string key, int value) { DeleteKey(key); Data.ints[key] = value; }
         public static void SetFloat(string key, float value) { DeleteKey(key); Data.floats[key] = value; }
         public static void SetString(string key, string value) { DeleteKey(key); Data.strings[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out var v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out var v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
+        public static bool HasKey(string key) => Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
 
         public static void DeleteKey(string key)
         {
-            Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key);
+            Data.floats.Remove(key); Data.strings.Remove(key);
         }
 
         public static void DeleteAll() => store = new Store();

@@ -51,15 +51,13 @@ namespace UnityEngine
         Vector3[] points = new Vector3[0];
         public int positionCount { get => points.Length; set => System.Array.Resize(ref points, value); }
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
         internal override string Describe() => "line " + string.Join(" to ", points.Select(p => p.ToString()));
     }
 
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f, farClipPlane = 1000f;
-
+        
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
 

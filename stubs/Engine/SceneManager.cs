@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
         internal readonly int handle;
         internal Scene(int handle) { this.handle = handle; }
         public string name => handle == Host.CurrentSceneHandle ? Host.ActiveSceneName : handle == Host.KeptScene ? "DontDestroyOnLoad" : null;
-        public bool IsValid() => handle != 0;
-        public int handleValue => handle;
     }
 
     public static class SceneManager

@@ -60,7 +60,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
         public static int NameToLayer(string layerName) => System.Array.IndexOf(ProjectSettings.Current.layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < ProjectSettings.Current.layers.Length ? ProjectSettings.Current.layers[layer] : "";
 
         public static int GetMask(params string[] layerNames)
         {

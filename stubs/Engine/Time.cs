@@ -11,13 +11,10 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float fixedTime => time;
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float timeSinceLevelLoad => time - levelLoadTime;
-        public static int frameCount => Host.FrameCount;
 
         internal static void BeginFrame(float unscaled)
         {

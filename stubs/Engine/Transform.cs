@@ -18,8 +18,6 @@ namespace UnityEngine
         public Quaternion localRotation { get => localRot; set => localRot = value.normalized; }
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public Vector3 position
@@ -59,8 +57,6 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
@@ -84,8 +80,6 @@ namespace UnityEngine
             rotation = q * rotation;
         }
 
-        public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
-        public void Translate(Vector3 translation) => position += TransformDirection(translation);
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 
@@ -112,11 +106,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool IsChildOf(Transform other)
-        {
-            for (var t = this; t != null; t = t.parentTransform) if (t == other) return true;
-            return false;
-        }
 
         internal void CopyFrom(Transform other)
         {

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn { get => on; set => Set(value, true); }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
         void Set(bool value, bool notify)
         {
@@ -38,7 +37,6 @@ namespace UnityEngine.UI
         public float maxValue { get => max; set { max = value; Set(current, true); } }
         public bool wholeNumbers { get => whole; set { whole = value; Set(current, true); } }
         public float value { get => current; set => Set(value, true); }
-        public void SetValueWithoutNotify(float value) => Set(value, false);
 
         void Set(float value, bool notify)
         {

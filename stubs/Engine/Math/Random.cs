@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
-        public static void InitState(int seed) => rng = new System.Random(seed);
         // Next() is in [0, int.MaxValue - 1], so this covers [0, 1] inclusive.
         public static float value => (float)(rng.Next() / (double)(int.MaxValue - 1));
         public static float Range(float min, float max) => min + (max - min) * value;

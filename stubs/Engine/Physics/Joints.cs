@@ -4,7 +4,7 @@ namespace UnityEngine
     public enum ConfigurableJointMotion { Locked, Limited, Free }
     public enum JointProjectionMode { None, PositionAndRotation }
 
-    public struct SoftJointLimit { public float limit, bounciness, contactDistance; }
+    public struct SoftJointLimit { public float limit, bounciness; }
     public struct SoftJointLimitSpring { public float spring, damper; }
 
     public class Joint : Component

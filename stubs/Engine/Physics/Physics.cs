@@ -34,7 +34,6 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public Vector3 relativeVelocity { get; }
         public ContactPoint[] contacts { get; }
-        public int contactCount => contacts.Length;
         public ContactPoint GetContact(int index) => contacts[index];
     }
 
