@@ -138,6 +138,8 @@ public static class LevelScene
         next.onClick.AddListener(next.gameObject.Add<UI_controls>().NextScene);
         victory.SetActive(false);
         goal.onCollisionEnterEvent.AddListener(() => victory.SetActive(true));
+        var gameOver = Text("AnxietyGameOver", hud, "Too long away from the suitcase!", 100f).gameObject;
+        gameOver.SetActive(false);
 
         Obj("EventSystem").Add<EventSystem>();
         Obj("GameManager").Add<GameManager>(g => g.levelBudgets = new[]
@@ -157,6 +159,7 @@ public static class LevelScene
             a.mediumAnxietySounds = new[] { Clip("AnxietyMedium1"), Clip("AnxietyMedium2") };
             a.highAnxietySounds = new[] { Clip("AnxietyHigh1"), Clip("AnxietyHigh2") };
             a.anxietyReliefSound = Clip("AnxietyRelief"); a.anxietyBarFill = anxietyBar;
+            a.onMaxAnxietyReached.AddListener(() => gameOver.SetActive(true));
         });
 
         if (tutorial) TutorialScene.Build(player, hud);

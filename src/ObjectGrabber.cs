@@ -337,7 +337,7 @@ public class ObjectGrabber : MonoBehaviour
             }
         }
 
-        if (Input.GetMouseButtonDown(0) && !EventSystem.current.IsPointerOverGameObject() && !fpc.flyMode)
+        if (Input.GetMouseButtonDown(0) && !EventSystem.current.IsPointerOverGameObject() && !fpc.flyMode && !ignoreNextClick)
         {
             OnLMBPressed?.Invoke(); // yes, left mouse click was pressed
             

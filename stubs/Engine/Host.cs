@@ -100,13 +100,18 @@ namespace UnityEngine
                 timedDestroys.Remove(t);
                 DestroyNow(t.obj);
             }
+            FlushDestroys();
+            if (pendingScene != null) LoadPendingScene();
+        }
+
+        static void FlushDestroys()
+        {
             while (destroyQueue.Count > 0)
             {
                 var o = destroyQueue[0];
                 destroyQueue.RemoveAt(0);
                 DestroyNow(o);
             }
-            if (pendingScene != null) LoadPendingScene();
         }
 
         static void LoadPendingScene()
@@ -123,6 +128,7 @@ namespace UnityEngine
                 AwakenTree(go);
             Time.levelLoadTime = Time.time;
             SceneManager.RaiseSceneLoaded(SceneManager.GetActiveScene(), LoadSceneMode.Single);
+            FlushDestroys(); // an object destroyed while the scene loads never starts
         }
 
         /// <summary>The live objects of the loaded scenes, in hierarchy order.</summary>
