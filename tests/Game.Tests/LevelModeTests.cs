@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class LevelModeTests
 {
@@ -26,18 +27,6 @@ public class LevelModeTests
     static string Reload(string mode) =>
         Play.Run($"send GameManager SetGameMode {mode}", "press Backspace", "frames 1", "release Backspace", "frames 30");
 
-    static void Look(float x, float y)
-    {
-        Input.SetAxis("Mouse X", x);
-        Input.SetAxis("Mouse Y", y);
-        Play.Run("frames 1");
-        Input.SetAxis("Mouse X", 0f);
-        Input.SetAxis("Mouse Y", 0f);
-    }
-
-    static string Hold(string key, int frames = 5, int after = 5) =>
-        Play.Run($"press {key}", $"frames {frames}", $"release {key}", $"frames {after}");
-
     /// <summary>Spawns a stick, turns slowly down-left until it points at the crossed planks, then scrolls the given amount each frame.</summary>
     static string PushStick(float scroll, int frames)
     {
@@ -54,9 +43,7 @@ public class LevelModeTests
         return output + Play.Run("frames 30");
     }
 
-    static T Part<T>(string name) => Play.Find(name).GetComponent<T>();
     static string Text(string name) => Part<TextMeshProUGUI>(name).text;
-    static bool Shown(string name) => Play.Find(name).activeInHierarchy;
     static bool[] Panels => new[] { "CurrencyUI", "SpeedUI", "BudgetUI" }.Select(Shown).ToArray();
     static GameManager Manager => GameManager.Instance;
     static int Count(string output, string text) => Regex.Matches(output, Regex.Escape(text)).Count;

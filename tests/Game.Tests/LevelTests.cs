@@ -11,6 +11,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class LevelTests
 {
@@ -23,16 +24,6 @@ public class LevelTests
         Play.Run("frames 3");
     }
 
-    /// <summary>One frame of mouse movement (the view turns by twice the values, in degrees).</summary>
-    static void Look(float x, float y)
-    {
-        Input.SetAxis("Mouse X", x);
-        Input.SetAxis("Mouse Y", y);
-        Play.Run("frames 1");
-        Input.SetAxis("Mouse X", 0f);
-        Input.SetAxis("Mouse Y", 0f);
-    }
-
     /// <summary>One frame of the scroll wheel, then some frames more.</summary>
     static string Scroll(float amount, int after)
     {
@@ -42,12 +33,7 @@ public class LevelTests
         return output + Play.Run($"frames {after}");
     }
 
-    static string Hold(string key, int frames = 5, int after = 5) =>
-        Play.Run($"press {key}", $"frames {frames}", $"release {key}", $"frames {after}");
-
-    static T Part<T>(string name) => Play.Find(name).GetComponent<T>();
     static Vector3 At(string name) => Play.Find(name).transform.position;
-    static bool Shown(string name) => Play.Find(name).activeInHierarchy;
     static ObjectGrabber Grabber => Part<ObjectGrabber>("Player");
     static FirstPersonController Walker => Part<FirstPersonController>("Player");
 
