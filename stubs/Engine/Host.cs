@@ -320,7 +320,7 @@ namespace UnityEngine
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var sourceObject = original as GameObject ?? (original as Component)?.gameObject;
-            if (sourceObject == null) return (T)CloneValue(original, new Dictionary<Object, Object>(), true);
+            if (sourceObject == null) throw new ArgumentException("Only objects and their parts can be instantiated here.");
             var map = new Dictionary<Object, Object>();
             GameObject root;
             suspend++;
@@ -403,11 +403,6 @@ namespace UnityEngine
             switch (v)
             {
                 case null: return null;
-                case Object o when !(o is Component) && !(o is GameObject) && map.Count == 0:
-                    var copy = (Object)Activator.CreateInstance(o.GetType(), true);
-                    CopyAll(o, copy);
-                    copy.name = o.name + "(Clone)";
-                    return copy;
                 case Object o: return map.TryGetValue(o, out var mapped) ? mapped : o;
                 case string _: return v;
                 case UnityEngine.Events.UnityEventBase e: return e.Copy();
@@ -425,12 +420,6 @@ namespace UnityEngine
             var inner = Activator.CreateInstance(type, true);
             CopyFields(v, inner, map);
             return inner;
-        }
-
-        static void CopyAll(object from, object to)
-        {
-            for (var t = from.GetType(); t != null && t != typeof(Object); t = t.BaseType)
-                foreach (var f in t.GetFields(Members)) if (!f.IsInitOnly) f.SetValue(to, f.GetValue(from));
         }
 
         // ---------------- messages ----------------
