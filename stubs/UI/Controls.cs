@@ -12,13 +12,15 @@ namespace UnityEngine.UI
         bool on;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn { get => on; set => Set(value, true); }
-
-        void Set(bool value, bool notify)
+        public bool isOn
         {
-            if (on == value) return;
-            on = value;
-            if (notify) onValueChanged.Invoke(on);
+            get => on;
+            set
+            {
+                if (on == value) return;
+                on = value;
+                onValueChanged.Invoke(on);
+            }
         }
 
         internal override string Describe() => on ? "toggle on" : "toggle off";
@@ -33,18 +35,18 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
 
         /// <summary>Changing the range or wholeNumbers re-clamps the value, calling onValueChanged if it moves.</summary>
-        public float minValue { get => min; set { min = value; Set(current, true); } }
-        public float maxValue { get => max; set { max = value; Set(current, true); } }
-        public bool wholeNumbers { get => whole; set { whole = value; Set(current, true); } }
-        public float value { get => current; set => Set(value, true); }
+        public float minValue { get => min; set { min = value; Set(current); } }
+        public float maxValue { get => max; set { max = value; Set(current); } }
+        public bool wholeNumbers { get => whole; set { whole = value; Set(current); } }
+        public float value { get => current; set => Set(value); }
 
-        void Set(float value, bool notify)
+        void Set(float value)
         {
             var v = Mathf.Clamp(value, min, max);
             if (whole) v = Mathf.Round(v);
             if (v == current) return;
             current = v;
-            if (notify) onValueChanged.Invoke(v);
+            onValueChanged.Invoke(v);
         }
 
         internal override string Describe() => "slider " + current.ToString("0.##", CultureInfo.InvariantCulture);
