@@ -36,7 +36,7 @@ public static class Play
     public static bool Shown(string name) => Find(name).activeInHierarchy;
 
     /// <summary>One frame of mouse movement (the view turns by twice the values, in degrees).</summary>
-    public static void Look(float x, float y) =>
+    public static string Look(float x, float y) =>
         Run($"axis Mouse X {x.ToString(System.Globalization.CultureInfo.InvariantCulture)}", $"axis Mouse Y {y.ToString(System.Globalization.CultureInfo.InvariantCulture)}", "frames 1", "axis Mouse X 0", "axis Mouse Y 0");
 
     public static string Hold(string key, int frames = 5, int after = 5) =>

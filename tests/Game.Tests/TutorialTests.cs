@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Play;
 
 public class TutorialTests
 {
@@ -15,17 +16,6 @@ public class TutorialTests
         SceneManager.LoadScene("Level1");
         Host.Frames(2);
     }
-
-    /// <summary>Sets mouse axes for one frame, as the host's axis command does; at the default sensitivity a look turns 2° a unit.</summary>
-    static string Axes(params (string name, float value)[] axes)
-    {
-        foreach (var (name, value) in axes) Input.SetAxis(name, value);
-        var output = Play.Run("frames 1");
-        foreach (var (name, _) in axes) Input.SetAxis(name, 0f);
-        return output;
-    }
-
-    static string Look(float mouseX, float mouseY) => Axes(("Mouse X", mouseX), ("Mouse Y", mouseY));
 
     static string Trigger(string trigger) => Play.Run($"send Tutorial OnExternalTrigger {trigger}", "frames 1");
 
@@ -54,7 +44,7 @@ public class TutorialTests
         Assert.Equal("2/2", Play.Find("StoreCounterText").GetComponent<TMPro.TextMeshProUGUI>().text);
         output += Look(-22.5f, 17.85f);                            // back to the wall, during the 3 s pause
         output += Play.Run("press F", "frames 2", "release F", "frames 2");
-        output += Axes(("Mouse ScrollWheel", 1f));                // the held stick flies at the wall
+        output += Play.Run("axis Mouse ScrollWheel 1", "frames 1", "axis Mouse ScrollWheel 0");                // the held stick flies at the wall
         output += Play.Run("frames 20", "press G", "frames 2", "release G", "frames 2",
             "press Mouse0", "frames 2", "release Mouse0", "wait 1.5");
         output += Look(-22.5f, -13.25f);                           // down-left to the crossed planks
