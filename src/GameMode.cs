@@ -3,5 +3,5 @@ public enum GameMode
     CurrencyMode,
     SpeedMode,
     BudgetMode,
-    Medium
+    Medium = CurrencyMode // ObjectGrabber's name for the currency mode
 }

@@ -55,6 +55,13 @@ public class LevelModeTests
         Play.Run("click PlayButton", "frames 30");
         Assert.Equal(new[] { true, false, false }, Panels);
         Assert.Equal("0$", Text("MoneyText"));
+        Hold("F");
+        Hold("Mouse0", 2, 60);
+        Hold("G");
+        Assert.Equal("25$", Text("MoneyText"));
+        Assert.Equal("25$", Text("MoneySpentStat"));
+        Hold("F"); // the held plank goes and its price is refunded
+        Assert.Equal("20$", Text("MoneyText"));
 
         Reload("BudgetMode");
         Assert.Equal(new[] { false, false, true }, Panels);
@@ -87,10 +94,10 @@ public class LevelModeTests
     public void ARefundNeverTakesTheMoneySpentBelowNothing()
     {
         Level2();
-        Hold("G"); // free in the currency mode
+        Reload("SpeedMode");
+        Hold("G"); // free in the speed mode
         Hold("F"); // the held plank goes and its price is refunded
         Assert.Equal(0, Manager.TotalMoneySpent);
-        Assert.Equal("0$", Text("MoneyText"));
     }
 
     [Fact]
