@@ -152,7 +152,6 @@ public class ConnectPhysicObjects : MonoBehaviour
         else
         {
             raycastHitSomething = false;
-            OnFailedNail?.Invoke();
             HintManager.Instance.ShowHintForDuration(HintManager.HintType.CantPlaceNailHere, 2f);
         }
     }

@@ -404,7 +404,7 @@ public class LevelTests
         Hold("E", 1, 2);
         Look(0f, 30f); // the sky
         Hold("E", 1, 2);
-        Assert.Equal(3, failed);
+        Assert.Equal(2, failed); // the ground and the stick; a miss shows the hint alone
         Assert.True(Shown("CantPlaceNailHereHint"));
         Assert.Null(Play.Find("Nail(Clone)"));
 
