@@ -32,6 +32,7 @@ public static class Program
         var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return;
         Console.WriteLine("> " + line.Trim());
+        Host.RunStarts();
         try
         {
             Run(words);

@@ -482,7 +482,8 @@ namespace UnityEngine
                         Call(c, name);
         }
 
-        static void RunStarts()
+        /// <summary>Runs the Start of each newly active script, as the engine does before a frame.</summary>
+        public static void RunStarts()
         {
             foreach (var c in pendingStart.ToArray())
             {

@@ -94,7 +94,7 @@ public class MainMenuTests
     public void VolumeSliderSetsTheMixerInDecibelsAndStartsAtTheSavedValue()
     {
         Play.Boot();
-        Play.Run("click SettingsButton", "frames 1", "set SfxSlider 0.5");
+        Play.Run("click SettingsButton", "set SfxSlider 0.5", "frames 1"); // typed before the panel's first frame
         AudioManager.Instance.audioMixer.GetFloat("SFXVolume", out var db);
         Assert.Equal(-6.02f, db, 2);
         Assert.Equal(0.5f, PlayerPrefs.GetFloat("SFXVolume"));
