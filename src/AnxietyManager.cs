@@ -109,6 +109,7 @@ public class AnxietyManager : MonoBehaviour
             if (maxAnxietyTimer >= maxAnxietyDuration)
             {
                 onMaxAnxietyReached.Invoke(); // Trigger the game over event
+                maxAnxietyTimer = 0f;
             }
         }
         else

@@ -148,6 +148,9 @@ public class ConnectPhysicObjects : MonoBehaviour
 
                 return; // Stop after nailing the first valid target
             }
+
+            OnFailedNail?.Invoke();
+            HintManager.Instance.ShowHintForDuration(HintManager.HintType.CantPlaceNailHere, 2f);
         }
         else
         {

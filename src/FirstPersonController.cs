@@ -380,6 +380,7 @@ public class FirstPersonController : MonoBehaviour
             else
             {
                 // Regain sprint while not sprinting
+                playerCamera.fieldOfView = Mathf.Lerp(playerCamera.fieldOfView, fov, sprintFOVStepTime * Time.deltaTime);
                 sprintRemaining = Mathf.Clamp(sprintRemaining += 1 * Time.deltaTime, 0, sprintDuration);
             }
 
@@ -452,7 +453,7 @@ public class FirstPersonController : MonoBehaviour
 
            // Hold mode: a press crouches and a release stands only if there is headroom; otherwise
            // the player stays crouched.
-           if(Input.GetKeyDown(crouchKey) && holdToCrouch)
+           if(Input.GetKeyDown(crouchKey) && holdToCrouch && !isCrouched)
             {
                 ToggleCrouch();
             }

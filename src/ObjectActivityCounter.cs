@@ -31,7 +31,7 @@ public class ObjectActivityCounter : TutorialTriggerBase
         if (trackedObjects == null || statusText == null)
             return;
 
-        int totalObjects = trackedObjects.Count;
+        int totalObjects = trackedObjects.FindAll(obj => obj != null).Count;
         int matchingCount = 0;
 
         foreach (GameObject obj in trackedObjects)
@@ -78,7 +78,7 @@ public class ObjectActivityCounter : TutorialTriggerBase
             }
         }
 
-        if (matchingCount == trackedObjects.Count)
+        if (matchingCount == trackedObjects.FindAll(obj => obj != null).Count)
         {
             if (!eventTriggered)
             {

@@ -496,11 +496,12 @@ public class ObjectGrabber : MonoBehaviour
             return;
         }
 
+        Rigidbody released = grabbedObject;
         ResetThingsAfterNoGrabbedObject(grabbedObject, temporaryPivot != null ? temporaryPivot.gameObject : null);
 
         HintManager.Instance.HideHint(HintManager.HintType.ManipulateObject);
 
-        OnObjectReleased?.Invoke(grabbedObject); // object has been released... kind of obvious :ooo
+        OnObjectReleased?.Invoke(released); // object has been released... kind of obvious :ooo
     }
 
     void LoadKeybinds()
@@ -802,6 +803,7 @@ public void SetSpawnPlankKey(KeyCode newKey)
                 return;
             }
 
+            stickMechanics = hit.rigidbody.GetComponent<StickMechanics>();
             if(stickMechanics != null && stickMechanics.isAttached)
             {
                 stickMechanics.DetachStick();

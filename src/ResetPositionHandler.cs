@@ -22,7 +22,8 @@ public class ResetPositionHandler : MonoBehaviour
         if (modifyRigidbody)
             rb = GetComponent<Rigidbody>();
 
-        stickMechanics = GetComponent<StickMechanics>();
+        if (stickMechanics == null)
+            stickMechanics = GetComponent<StickMechanics>();
     }
 
     public void ResetPosition()

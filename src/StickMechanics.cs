@@ -32,6 +32,7 @@ public class StickMechanics : MonoBehaviour
     public bool isAttacher = false;
     public bool isAttached = false;
     private StickMechanics attachedStick;
+    private GameObject ropeVisual;
 
     [Header("Audio")]
     public string stickImpactSoundName = "StickImpact";
@@ -145,6 +146,7 @@ public class StickMechanics : MonoBehaviour
             {
                 Debug.DrawRay(contact.point, collisionNormal, Color.green, 2f);
                 HandleImpact(contact.point, collisionNormal, impactSound);
+                break;
             }
         }
     }
@@ -249,7 +251,7 @@ public class StickMechanics : MonoBehaviour
             Vector3 position = (start + end) / 2f;
             Vector3 direction = end - start;
             float length = direction.magnitude;
-            GameObject rope = Instantiate(ropeVisualPrefab, position, Quaternion.LookRotation(direction));
+            ropeVisual = Instantiate(ropeVisualPrefab, position, Quaternion.LookRotation(direction));
         }
 
         targetStick.gameObject.layer = LayerMask.NameToLayer("IgnoreGrabbable");
@@ -342,6 +344,10 @@ public class StickMechanics : MonoBehaviour
         if (line != null)
         {
             Destroy(line);
+        }
+        if (ropeVisual != null)
+        {
+            Destroy(ropeVisual);
         }
 
         // Zmena stavu

@@ -140,6 +140,7 @@ public class TutorialEvents : MonoBehaviour
 
     void OnDestroy()
     {
+        if (objectGrabber == null || connectPhysicObjects == null) return;
         objectGrabber.OnObjectGrabbed.RemoveAllListeners();
         objectGrabber.OnObjectReleased.RemoveAllListeners();
         objectGrabber.OnStickAttached.RemoveAllListeners();

@@ -118,11 +118,12 @@ public class UITutorialManager : MonoBehaviour
     }
     private System.Collections.Generic.IEnumerator<UnityEngine.WaitForEndOfFrame> HideAndForgetOnKeyPress(GameObject element, KeyCode key)
     {
+        string elementName = element.name;
         while (!Input.GetKeyDown(key))
         {
             yield return new WaitForEndOfFrame();
         }
-        shownElements.Add(element.name);
+        shownElements.Add(elementName);
         Destroy(element);
     }
     private void DisableAllUIElements(GameObject Except = null)

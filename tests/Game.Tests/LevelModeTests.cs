@@ -227,12 +227,15 @@ public class LevelModeTests
     public void AnxietyAtMaxFiresOnlyAfterItsTimeAndFallsNearTheSuitcaseWithOneRelief()
     {
         var a = Anxious();
+        int gameOvers = 0;
+        a.onMaxAnxietyReached.AddListener(() => gameOvers++);
         Play.Run("press S");
         for (int i = 0; i < 200 && a.anxietyLevel < 100f; i++) Play.Run("frames 1");
         Play.Run("release S", "wait 0.5");
         Assert.False(Shown("AnxietyGameOver"));
         Play.Run("wait 0.6");
         Assert.True(Shown("AnxietyGameOver"));
+        Assert.Equal(1, gameOvers);
 
         var back = Hold("W", 100, 1);
         Assert.Equal(1, Count(back, "[audio] AnxietyRelief"));

@@ -69,6 +69,7 @@ public class LevelTests
         Assert.Equal(1f, Part<CanvasGroup>("SprintBar").alpha);
         Play.Run("frames 90");
         Assert.Equal(1f, Play.Find("SprintBarFill").transform.localScale.x);
+        Assert.Equal(60f, Part<Camera>("Main Camera").fieldOfView, 1); // back from the sprint's 80
 
         Look(45f, 0f);
         Assert.Equal(1f, Part<Camera>("Main Camera").transform.forward.x, 2);
@@ -89,6 +90,18 @@ public class LevelTests
         Play.Run("release LeftControl", "frames 2");
         Assert.Equal(2f, Part<CapsuleCollider>("Player").height);
         Assert.Equal(5f, Walker.walkSpeed);
+
+        // Released under a low ceiling: still crouched; the next press keeps the crouch, its release stands.
+        var ceiling = new GameObject("Ceiling");
+        ceiling.transform.position = At("Player") + new Vector3(0f, 1.6f, 0f);
+        ceiling.AddComponent<BoxCollider>().size = new Vector3(2f, 0.2f, 2f);
+        Play.Run("press LeftControl", "frames 10", "release LeftControl", "frames 2");
+        Assert.Equal(1f, Part<CapsuleCollider>("Player").height);
+        Object.Destroy(ceiling);
+        Play.Run("frames 1", "press LeftControl", "frames 2");
+        Assert.Equal(1f, Part<CapsuleCollider>("Player").height);
+        Play.Run("release LeftControl", "frames 2");
+        Assert.Equal(2f, Part<CapsuleCollider>("Player").height);
     }
 
     [Fact]
@@ -137,8 +150,11 @@ public class LevelTests
         Scroll(5f, 1); // past the furthest hold: refused
         Assert.Equal(far, Vector3.Distance(eye, At("TempPivot")), 3);
 
+        Rigidbody released = null;
+        Grabber.OnObjectReleased.AddListener(body => released = body);
         Hold("Mouse0", 2, 60);
         Assert.Null(Grabber.grabbedObject);
+        Assert.Equal("Stick1", released.name);
         Assert.False(Shown("ManipulateObjectHint"));
         Assert.True(At("Stick1").y < 0.5f);
     }
@@ -190,6 +206,7 @@ public class LevelTests
         Look(4.1f, -3f); // at the embedded stick's outer end
         Hold("F");
         var stick = Grabber.grabbedObject.GetComponent<StickMechanics>();
+        stick.ropeVisualPrefab = Host.MakePrefab(new GameObject("Rope"));
         Hold("E", 1, 2);
         Assert.True(stick.isAdjusting);
         Assert.NotNull(stick.GetComponent<LineRenderer>());
@@ -205,11 +222,20 @@ public class LevelTests
         Hold("Mouse0", 2, 20);
         Assert.True(stick.isAttached && wallStick.isAttacher && !stick.isAdjusting);
         Assert.True(Walker.cameraCanMove);
+        Assert.NotNull(Play.Find("Rope(Clone)"));
+
+        Look(14.3f, -12.85f); // grabbing Stick1 leaves the rope as it is
+        Hold("Mouse0", 2, 5);
+        Assert.Equal("Stick1", Grabber.grabbedObject.name);
+        Assert.True(stick.isAttached && stick.GetComponent<LineRenderer>() != null);
+        Hold("Mouse0", 2, 5);
+        Look(-14.3f, 12.85f);
 
         Hold("Mouse0", 2, 5); // regrab
         Assert.Equal(stick.GetComponent<Rigidbody>(), Grabber.grabbedObject);
         Assert.False(stick.isAttached || wallStick.isAttacher);
         Assert.Null(stick.GetComponent<LineRenderer>());
+        Assert.Null(Play.Find("Rope(Clone)"));
     }
 
     [Fact]

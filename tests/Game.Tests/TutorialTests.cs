@@ -56,6 +56,21 @@ public class TutorialTests
     }
 
     [Fact]
+    public void APieceDestroyedBeforeItIsStoredLeavesTheCount()
+    {
+        Level1();
+        Play.Run("wait 2.1");
+        Trigger("RetrievedFromInventory");
+        Trigger("ObjectGrabbed");
+        Play.Run("send Player GrabObject TutorialPlank", "frames 2");
+        Hold("F", 2, 2); // the held plank gives way to a new stick
+        Assert.Null(Play.Find("TutorialPlank"));
+        var output = Play.Run("send Player StoreObjectInInventory TutorialStick", "frames 2");
+        Assert.Equal("1/1", Play.Find("StoreCounterText").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Contains("Triggered On Time: StorePieces", output);
+    }
+
+    [Fact]
     public void Job32_StepEventsDriveTheTipsAndTheTabComesAndGoes()
     {
         Level1();
