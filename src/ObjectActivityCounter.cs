@@ -31,13 +31,16 @@ public class ObjectActivityCounter : TutorialTriggerBase
         if (trackedObjects == null || statusText == null)
             return;
 
-        int totalObjects = trackedObjects.FindAll(obj => obj != null).Count;
+        int totalObjects = trackedObjects.Count;
         int matchingCount = 0;
 
         foreach (GameObject obj in trackedObjects)
         {
             if (obj == null)
+            {
+                totalObjects--;
                 continue;
+            }
 
             bool isActive = obj.activeInHierarchy;
 
@@ -59,12 +62,16 @@ public class ObjectActivityCounter : TutorialTriggerBase
         if (trackedObjects == null || trackedObjects.Count == 0)
             return;
 
+        int totalObjects = trackedObjects.Count;
         int matchingCount = 0;
 
         foreach (GameObject obj in trackedObjects)
         {
             if (obj == null)
+            {
+                totalObjects--;
                 continue;
+            }
 
             bool isActive = obj.activeInHierarchy;
 
@@ -78,7 +85,7 @@ public class ObjectActivityCounter : TutorialTriggerBase
             }
         }
 
-        if (matchingCount == trackedObjects.FindAll(obj => obj != null).Count)
+        if (matchingCount == totalObjects)
         {
             if (!eventTriggered)
             {
