@@ -16,7 +16,7 @@ public class Authentication : MonoBehaviour
     [SerializeField] public TextMeshProUGUI errorText;
     [SerializeField] public TextMeshProUGUI successMessage;
     [SerializeField] public TMP_InputField nameInputField;
-    [SerializeField] public TMPro.TMP_InputField passwordInputField;
+    [SerializeField] public TMP_InputField passwordInputField;
     [SerializeField] public Button ifNotOnline;
     public static string[] leaderboardsIds;
     public static bool LoggedIn;

@@ -313,19 +313,19 @@ public class GameManager : MonoBehaviour
             // GameObject.Find only returns active objects, so a panel already inactive when first
             // looked up stays unassigned.
             var obj = GameObject.Find("CurrencyUI");
-            if (obj != null) currencyModeUI = obj.gameObject;
+            if (obj != null) currencyModeUI = obj;
         }
 
         if (speedModeUI == null)
         {
             var obj = GameObject.Find("SpeedUI");
-            if (obj != null) speedModeUI = obj.gameObject;
+            if (obj != null) speedModeUI = obj;
         }
 
         if (budgetModeUI == null)
         {
             var obj = GameObject.Find("BudgetUI");
-            if (obj != null) budgetModeUI = obj.gameObject;
+            if (obj != null) budgetModeUI = obj;
         }
 
 
@@ -351,7 +351,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// This coroutine is used to play background music at random intervals.
     /// </summary>
-    private System.Collections.IEnumerator MusicPlayRoutine()
+    private IEnumerator MusicPlayRoutine()
     {
         while (true)
         {

@@ -37,7 +37,7 @@ public class GhostPlacer : MonoBehaviour
 
         if (ghostRenderer != null)
         {
-            ghostRenderer.enabled = isValidPlacement ? false : true;
+            ghostRenderer.enabled = !isValidPlacement;
 
         }
     }

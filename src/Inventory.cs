@@ -57,7 +57,7 @@ public class Inventory : MonoBehaviour
             obj.transform.rotation = objectGrabber.defaultPlankPositionEmpty.transform.rotation;
         }
         obj.gameObject.SetActive(true);
-        obj.gameObject.GetComponent<Rigidbody>().isKinematic = false;
+        obj.isKinematic = false;
 
         UpdateUI();
 

@@ -76,7 +76,7 @@ public class ObjectGrabber : MonoBehaviour
     private Transform temporaryPivot;
     private Vector3 deltaRotation;
     
-    private Inventory Inventory;
+    private Inventory inventory;
     public bool isRotating = false;
 
     public bool holdingSuitcase;
@@ -136,7 +136,7 @@ public class ObjectGrabber : MonoBehaviour
 
         fpc = GetComponent<FirstPersonController>();
 
-        Inventory = GetComponent<Inventory>();
+        inventory = GetComponent<Inventory>();
 
         uiTutorialManager = GetComponent<UITutorialManager>();
 
@@ -205,7 +205,7 @@ public class ObjectGrabber : MonoBehaviour
 
                 if (fpc.heldObject != null && fpc.heldObject.CompareTag("Plank"))
                 {
-                    Destroy(fpc.heldObject.gameObject);
+                    Destroy(fpc.heldObject);
                     fpc.heldObject = null;
                     GameManager.Instance.Refund(GameManager.Instance.plankCost);
                 }
@@ -224,7 +224,7 @@ public class ObjectGrabber : MonoBehaviour
                     if (GameManager.Instance.currentGameMode == GameMode.BudgetMode || GameManager.Instance.currentGameMode == GameMode.Medium) 
                     {
                         if (GameManager.Instance.TrySpendMoney(GameManager.Instance.stickCost)){
-                            Rigidbody spawned = Inventory.SpawnObject(Inventory.GetPrefab(0)); // key 0 = stick
+                            Rigidbody spawned = inventory.SpawnObject(inventory.GetPrefab(0)); // key 0 = stick
                             spawned.WakeUp();
                             spawned.linearVelocity = Vector3.down * 0.1f; // slight downward nudge
                             OnStickSpawned?.Invoke(); // stick spawned, yay!
@@ -239,7 +239,7 @@ public class ObjectGrabber : MonoBehaviour
                     }
                     else
                     {
-                        Rigidbody spawned = Inventory.SpawnObject(Inventory.GetPrefab(0)); // key 0 = stick
+                        Rigidbody spawned = inventory.SpawnObject(inventory.GetPrefab(0)); // key 0 = stick
                         spawned.WakeUp();
                         spawned.linearVelocity = Vector3.down * 0.1f; // slight downward nudge
                         OnStickSpawned?.Invoke(); // stick spawned, yay!
@@ -287,7 +287,7 @@ public class ObjectGrabber : MonoBehaviour
 
                 if (fpc.heldObject != null && fpc.heldObject.CompareTag("Stick"))
                 {
-                    Destroy(fpc.heldObject.gameObject);
+                    Destroy(fpc.heldObject);
                     fpc.heldObject = null;
                     GameManager.Instance.Refund(GameManager.Instance.stickCost);
                 }
@@ -306,7 +306,7 @@ public class ObjectGrabber : MonoBehaviour
                     if (GameManager.Instance.currentGameMode == GameMode.BudgetMode || GameManager.Instance.currentGameMode == GameMode.Medium) 
                     {
                         if (GameManager.Instance.TrySpendMoney(GameManager.Instance.plankCost)){
-                            Rigidbody spawned = Inventory.SpawnObject(Inventory.GetPrefab(1)); // key 1 = plank
+                            Rigidbody spawned = inventory.SpawnObject(inventory.GetPrefab(1)); // key 1 = plank
                             OnPlankSpawned?.Invoke(); // plank spawned, yay!
                             GrabObject(spawned); // Grab the object immediately like in the original, yes
                             AudioManager.Instance.Play("SpawnStick");
@@ -319,7 +319,7 @@ public class ObjectGrabber : MonoBehaviour
                     }
                     else
                     {
-                        Rigidbody spawned = Inventory.SpawnObject(Inventory.GetPrefab(1)); // key 1 = plank
+                        Rigidbody spawned = inventory.SpawnObject(inventory.GetPrefab(1)); // key 1 = plank
                         OnPlankSpawned?.Invoke(); // plank spawned, yay!
                         GrabObject(spawned); // Grab the object immediately like in the original, yes
                         AudioManager.Instance.Play("SpawnStick");

@@ -131,14 +131,11 @@ public class StickMechanics : MonoBehaviour
             lastStickNormal = collisionNormal;
 
             Vector3 stickDirection = transform.up.normalized;
-            Vector3 stickVelocity = rb.linearVelocity;
 
             float dotRelativeToCollision = Vector3.Dot(-collisionNormal, stickDirection);
             float dotAgainstCollision = Vector3.Dot(-collisionNormal, -stickDirection);
-            float velocityAlignment = Mathf.Abs(Vector3.Dot(stickVelocity.normalized, stickDirection.normalized));
 
             float orientationDot = Mathf.Max(dotRelativeToCollision, dotAgainstCollision);
-            float currentVelocity = rb.linearVelocity.magnitude;
             float velocityAlongStick = Mathf.Abs(Vector3.Dot(lastVelocity, transform.up));
             
 
@@ -250,7 +247,6 @@ public class StickMechanics : MonoBehaviour
             Vector3 end = selfPoint.position;
             Vector3 position = (start + end) / 2f;
             Vector3 direction = end - start;
-            float length = direction.magnitude;
             ropeVisual = Instantiate(ropeVisualPrefab, position, Quaternion.LookRotation(direction));
         }
 

@@ -78,9 +78,6 @@ public class SuitcasePickup : MonoBehaviour
 
     private void ApplySmoothedMovement()
     {
-        float maxDistanceDelta = maxMoveSpeed;
-        float maxStep = maxDistanceDelta * Time.fixedDeltaTime;
-
         // Smoothly move towards the target position
         Vector3 newPosition = Vector3.SmoothDamp(transform.position, previousPosition, ref velocity, positionSmoothTime, maxMoveSpeed);
         Quaternion newRotation = Quaternion.RotateTowards(transform.rotation, previousRotation, maxRotationSpeed * Time.fixedDeltaTime);

@@ -30,7 +30,7 @@ public class UITutorialManager : MonoBehaviour
     }
     public void ToggleUIIndependent(string elementName)
     {
-        var element = FindIndependetElementyByName(elementName);
+        var element = FindIndependentElementByName(elementName);
         if (element != null)
         {
             element.SetActive(!element.activeSelf);
@@ -90,7 +90,7 @@ public class UITutorialManager : MonoBehaviour
             Destroy(element);
         }
     }
-    private System.Collections.Generic.IEnumerator<UnityEngine.WaitForSeconds> ShowAndDestroyAfterTime(GameObject element, float time)
+    private IEnumerator<WaitForSeconds> ShowAndDestroyAfterTime(GameObject element, float time)
     {
         element.SetActive(true);
         yield return new WaitForSeconds(time);
@@ -106,7 +106,7 @@ public class UITutorialManager : MonoBehaviour
         }
         return null;
     }
-    private GameObject FindIndependetElementyByName(string name)
+    private GameObject FindIndependentElementByName(string name)
     {
         foreach (var element in uiIndependent)
         {
@@ -116,7 +116,7 @@ public class UITutorialManager : MonoBehaviour
         }
         return null;
     }
-    private System.Collections.Generic.IEnumerator<UnityEngine.WaitForEndOfFrame> HideAndForgetOnKeyPress(GameObject element, KeyCode key)
+    private IEnumerator<WaitForEndOfFrame> HideAndForgetOnKeyPress(GameObject element, KeyCode key)
     {
         string elementName = element.name;
         while (!Input.GetKeyDown(key))
