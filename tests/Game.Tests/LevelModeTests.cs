@@ -1,5 +1,5 @@
-// The level jobs 28-30, 33, 34 and 39 as a player plays them in the example, mostly on the second
-// level (no tutorial in the way), then the rules and error paths those jobs rest on.
+// Modes, pause, hints, anxiety, wood sounds and music as a player meets them in the example,
+// mostly on the second level (no tutorial in the way), then the rules and error paths they rest on.
 using System.Linq;
 using System.Text.RegularExpressions;
 using TMPro;
@@ -49,7 +49,7 @@ public class LevelModeTests
     static int Count(string output, string text) => Regex.Matches(output, Regex.Escape(text)).Count;
 
     [Fact]
-    public void Job28_TheModeSetBeforeALoadShowsItsPanelAloneWithItsTexts()
+    public void TheModeSetBeforeALoadShowsItsPanelAloneWithItsTexts()
     {
         Boot();
         Play.Run("click PlayButton", "frames 30");
@@ -116,7 +116,7 @@ public class LevelModeTests
     }
 
     [Fact]
-    public void Job29_PauseStopsTimeAndFreesTheCursorResumeAndRestartKeepTheModeExitQuits()
+    public void PauseStopsTimeAndFreesTheCursorResumeAndRestartKeepTheModeExitQuits()
     {
         Level2();
         Assert.Contains("[audio] PauseGame", Hold("Escape", 1, 1));
@@ -157,7 +157,7 @@ public class LevelModeTests
     }
 
     [Fact]
-    public void Job30_HintsShowHideAfterTheirTimeIgnoreUnknownsAndStayOffWhenDisabled()
+    public void HintsShowHideAfterTheirTimeIgnoreUnknownsAndStayOffWhenDisabled()
     {
         Level2();
         Play.Run("send HintManager ShowHintForDuration StickToWall 1", "frames 1");
@@ -203,7 +203,7 @@ public class LevelModeTests
     }
 
     [Fact]
-    public void Job33_WalkingAwayRaisesAnxietyByBandWithItsBarSoundsAndShake()
+    public void WalkingAwayRaisesAnxietyByBandWithItsBarSoundsAndShake()
     {
         var a = Anxious();
         Play.Run("frames 30");
@@ -246,7 +246,7 @@ public class LevelModeTests
     }
 
     [Fact]
-    public void Job34_AStickThrownIntoThePlanksSoundsHardFromItselfOnly()
+    public void AStickThrownIntoThePlanksSoundsHardFromItselfOnly()
     {
         Level2();
         var output = PushStick(1f, 1);
@@ -268,7 +268,7 @@ public class LevelModeTests
     }
 
     [Fact]
-    public void Job39_TheTrackIsWarmedUpThenStartedAfterItsPauseOnlyWhenSilent()
+    public void TheTrackIsWarmedUpThenStartedAfterItsPauseOnlyWhenSilent()
     {
         Boot();
         Play.Run("click PlayButton", "frames 1");

@@ -1,5 +1,5 @@
-// The level jobs 16-27 as a player plays them in the example (the second level, which has no
-// tutorial pieces in the way), then the rules and error paths those jobs rest on. The player starts
+// What a player does in a level, as played in the example (the second level, which has no
+// tutorial pieces in the way), then the rules and error paths they rest on. The player starts
 // at the origin looking along +z; LevelScene.cs tells where everything else stands.
 using System.Linq;
 using System.Reflection;
@@ -55,7 +55,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job16_WalkSprintLookJumpFlyAndCrouch()
+    public void WalkSprintLookJumpFlyAndCrouch()
     {
         Start();
         var walk = Hold("W", 30, 10);
@@ -105,7 +105,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job17_JumpingAtTheWallStopsSteeringUntilLanded()
+    public void JumpingAtTheWallStopsSteeringUntilLanded()
     {
         Start();
         Hold("W", 50, 5);
@@ -118,7 +118,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job18_GrabTurnPullAndDropAStick()
+    public void GrabTurnPullAndDropAStick()
     {
         Start();
         Look(22.5f, -17.5f); // down at the stick front-right
@@ -160,7 +160,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job19_HoldFForAGhostReleaseToSpawnAndGrab()
+    public void HoldFForAGhostReleaseToSpawnAndGrab()
     {
         Start();
         Play.Run("press F", "frames 5");
@@ -179,7 +179,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job20_AThrownStickEmbedsInTheWallAndComesOutWhenGrabbed()
+    public void AThrownStickEmbedsInTheWallAndComesOutWhenGrabbed()
     {
         Start();
         bool attached = false;
@@ -198,7 +198,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job21_RopeAHeldStickToAnEmbeddedOne()
+    public void RopeAHeldStickToAnEmbeddedOne()
     {
         Start();
         var (wallStick, _) = ThrowStick();
@@ -239,7 +239,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job22_NailTwoTouchingPlanks()
+    public void NailTwoTouchingPlanks()
     {
         Start();
         Look(-22.5f, -13.2f); // at the crossing of the two planks front-left
@@ -255,7 +255,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job23_StoreRetrieveAndSwapInventoryPieces()
+    public void StoreRetrieveAndSwapInventoryPieces()
     {
         Start();
         foreach (var piece in new[] { "Stick1", "Plank1", "Plank2", "Suitcase" })
@@ -278,7 +278,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job24_CarryTheSuitcaseAndPutItDown()
+    public void CarryTheSuitcaseAndPutItDown()
     {
         Start();
         Look(45f, -21f); // down at the suitcase on the right
@@ -296,7 +296,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job25_DeliveringTheSuitcaseWinsButUploadsNothingSignedOut()
+    public void DeliveringTheSuitcaseWinsButUploadsNothingSignedOut()
     {
         Start();
         AuthenticationService.Instance = new AuthenticationService();
@@ -309,7 +309,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job26_StatsShowMoneyTimeAttemptAndPieces()
+    public void StatsShowMoneyTimeAttemptAndPieces()
     {
         Start(GameMode.BudgetMode);
         Hold("F");
@@ -323,7 +323,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void Job27_TheHazardRespawnsThePlayerAndResetReturnsTheStick()
+    public void TheHazardRespawnsThePlayerAndResetReturnsTheStick()
     {
         Start();
         Hold("A", 70, 1); // strafe left into the hazard

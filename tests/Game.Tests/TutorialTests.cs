@@ -1,5 +1,5 @@
-// The first level's tutorial (jobs 31, 32, 35–38) played through the example, then the rules of
-// TutorialEvents and UITutorialManager that those jobs rest on.
+// The first level's tutorial and its set pieces played through the example, then the rules of
+// TutorialEvents and UITutorialManager that they rest on.
 using System.Globalization;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -33,7 +33,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job31_TheTutorialFollowsThePlayersActions()
+    public void TheTutorialFollowsThePlayersActions()
     {
         Level1();
         var output = Play.Run("wait 2.1");
@@ -71,7 +71,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job32_StepEventsDriveTheTipsAndTheTabComesAndGoes()
+    public void StepEventsDriveTheTipsAndTheTabComesAndGoes()
     {
         Level1();
         Assert.True(Shown("WelcomeTip"));
@@ -104,7 +104,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job35_AStickLaidOnTheGhostSpotRemovesTheGhost()
+    public void AStickLaidOnTheGhostSpotRemovesTheGhost()
     {
         Level1();
         Look(90f, 0f);                                              // turn round
@@ -115,7 +115,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job36_TheBalloonStartsAtARandomPointAndSpeed()
+    public void TheBalloonStartsAtARandomPointAndSpeed()
     {
         Level1();
         var line = Regex.Match(Play.Run("show"), @"Balloon: animation BalloonFloat from ([0-9.]+), speed ([0-9.]+)");
@@ -127,7 +127,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job37_TheCrateSleepsUntilThePlayerWalksIntoIt()
+    public void TheCrateSleepsUntilThePlayerWalksIntoIt()
     {
         Level1();
         var crate = Play.Find("SleepingCrate").GetComponent<Rigidbody>();
@@ -140,7 +140,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void Job38_TheBannerDeletesItselfAfterItsDelay()
+    public void TheBannerDeletesItselfAfterItsDelay()
     {
         Level1();
         Play.Run("wait 2.9");
