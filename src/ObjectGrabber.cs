@@ -817,9 +817,6 @@ public void SetSpawnPlankKey(KeyCode newKey)
                 HintManager.Instance.ShowHint(HintManager.HintType.ManipulateObject); // yes, hint doesn't work when selecting obj through shop spawn
             }
 
-
-            stickMechanics = grabbedObject.GetComponent<StickMechanics>();
-
             if (stickMechanics != null)
             {
                 stickMechanics.UnstickFromWall();
